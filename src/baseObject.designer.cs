@@ -156,6 +156,7 @@ namespace cz.belletix.isor.BaseObjects {
 		/// <returns></returns>
 		public virtual bool Load(long iD) {
 			DB.LoadRecord(this, iD);
+			mIsChanged = false;
 			mIsLoaded = true;
 			mID = iD;
 
@@ -443,7 +444,6 @@ namespace cz.belletix.isor.BaseObjects {
 				return NewValue(propertyCode, value);
 			} else {
 				// existuje, nastav hodnotu
-				propVal = new basePropertyValue(DB, CodeLanguage);
 
 				// najdi informace o vlastnosti jako taková
 				baseProperty prop = new baseProperty(DB, CodeLanguage);
@@ -512,7 +512,7 @@ namespace cz.belletix.isor.BaseObjects {
 		protected long EndValue(string propertyCode) {
 			basePropertyValue propVal = new basePropertyValue(DB, CodeLanguage);
 			if (propVal.SetIdProperty(propertyCode) > 0) {
-				propVal.Load(propVal.ID);
+				propVal.Load(ID, propertyCode);
 
 				propVal.ValidTo = DateTime.Now.AddSeconds(-1);
 				MinusCheck(propVal.Save());
