@@ -46,7 +46,7 @@ namespace BaseObjects.Tests
 		[Fact]
 		public void ForcedIdIsTheSavedId()
 		{
-			long id = DB.IdGen("PROPERTY", "baseProperty") + 1000;
+			long id = DB.IdGen("PROPERTY", "baseProperty");
 			baseProperty property = new baseProperty(DB, "CZ");
 			property.Code = NewCode("P");
 			property.DataType = "S";
