@@ -160,7 +160,7 @@ namespace cz.belletix.db
 		/// <summary>
 		/// Uloží [Column] vlastnosti objektu do řádku jeho [Table]. Vrací ID záznamu.
 		/// </summary>
-		/// <param name="forceInsert">true: vždy nový záznam s novým ID</param>
+		/// <param name="forceInsert">baseObject.Save dává vždy false; na uložení nemá vliv</param>
 		public long InsertOrUpdateRecord(object obj, long id, bool forceInsert)
 		{
 			TableAttribute table = getTable(obj);
@@ -171,7 +171,7 @@ namespace cz.belletix.db
 				if (column != null)
 					pars.Add(column, prop.GetValue(obj));
 			}
-			return InsertOrUpdateRecord(table.Table, obj.GetType().Name, table.KeyColumn, forceInsert ? 0 : id, pars);
+			return InsertOrUpdateRecord(table.Table, obj.GetType().Name, table.KeyColumn, id, pars);
 		}
 
 		/// <summary>
