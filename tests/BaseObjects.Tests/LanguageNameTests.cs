@@ -7,7 +7,7 @@ using static BaseObjects.Tests.TestDb;
 
 namespace BaseObjects.Tests
 {
-	/// <summary>Jobs 2 and 3: languages and names of objects</summary>
+	/// <summary>Languages and names of objects</summary>
 	public class LanguageNameTests
 	{
 		[Fact]

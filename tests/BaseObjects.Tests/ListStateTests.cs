@@ -7,7 +7,7 @@ using static BaseObjects.Tests.TestDb;
 
 namespace BaseObjects.Tests
 {
-	/// <summary>Jobs 4, 5 and 12: code lists, states and object codes</summary>
+	/// <summary>Code lists, states and object codes</summary>
 	public class ListStateTests
 	{
 		[Fact]

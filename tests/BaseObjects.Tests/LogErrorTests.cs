@@ -6,7 +6,7 @@ using static BaseObjects.Tests.TestDb;
 
 namespace BaseObjects.Tests
 {
-	/// <summary>Jobs 10, 11 and 13: the log, errors and DBNull replacement</summary>
+	/// <summary>The log, errors and DBNull replacement</summary>
 	public class LogErrorTests
 	{
 		[Fact]

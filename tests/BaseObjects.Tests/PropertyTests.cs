@@ -7,7 +7,7 @@ using static BaseObjects.Tests.TestDb;
 
 namespace BaseObjects.Tests
 {
-	/// <summary>Jobs 6, 7 and 8: properties, property values and allowed properties</summary>
+	/// <summary>Properties, property values and allowed properties</summary>
 	public class PropertyTests
 	{
 		[Fact]

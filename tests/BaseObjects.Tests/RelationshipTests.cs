@@ -6,7 +6,7 @@ using static BaseObjects.Tests.TestDb;
 
 namespace BaseObjects.Tests
 {
-	/// <summary>Job 9: role types and relationships</summary>
+	/// <summary>Role types and relationships</summary>
 	public class RelationshipTests
 	{
 		private const string cGroup = "ObjectRoleGroup";

@@ -6,7 +6,7 @@ using static BaseObjects.Tests.TestDb;
 
 namespace BaseObjects.Tests
 {
-	/// <summary>Job 1: save and load an object</summary>
+	/// <summary>Save and load an object</summary>
 	public class SaveLoadTests
 	{
 		[Fact]
