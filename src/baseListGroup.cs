@@ -75,7 +75,7 @@ namespace cz.belletix.isor.BaseObjects
 			}
 			catch (Exception e)
 			{
-				try {DB.RollbackTransaction();} catch{}
+				try {if (transactionStarted) DB.RollbackTransaction();} catch{}
 				mLastError = e;
 				return -1001;
 			}

@@ -81,7 +81,7 @@ namespace cz.belletix.isor.BaseObjects
 			}
 			catch (Exception e)
 			{
-                try {DB.RollbackTransaction();} catch{}
+                try {if (transactionStarted) DB.RollbackTransaction();} catch{}
 				mLastError = e;
 				return -1001;
 			}
@@ -207,7 +207,7 @@ namespace cz.belletix.isor.BaseObjects
 			}
 			catch
 			{
-				try {DB.RollbackTransaction();} catch{}
+				try {if (transactionStarted) DB.RollbackTransaction();} catch{}
 				return -1001;
 			}
         }

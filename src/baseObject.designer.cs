@@ -408,7 +408,7 @@ namespace cz.belletix.isor.BaseObjects {
 		public long EndRelationship(long id0, long id1, long idRoleType) {
 			try {
 				baseRelationship rel = new baseRelationship(DB, this.CodeLanguage);
-				rel.Load(id0, id1, idRoleType, false);
+				if (!rel.Load(id0, id1, idRoleType, false)) return 0;
 				rel.ValidTo = DateTime.Now.AddSeconds(-1);
 				return MinusCheck(rel.Save());
 			} catch {
@@ -1047,7 +1047,7 @@ namespace cz.belletix.isor.BaseObjects {
 		/// <summary>
 		/// Hashtable pro načtené hodnoty
 		/// </summary>
-		protected Hashtable mValues;
+		protected Hashtable mValues = new Hashtable();
 		/// <summary>
 		/// Načti všechny hodnoty
 		/// </summary>
@@ -1114,9 +1114,9 @@ namespace cz.belletix.isor.BaseObjects {
 			StringBuilder str = new StringBuilder();
 
 			bool bWasIn = false;
-			int id;
+			long id;
 			foreach (long cyklusId in ids) {
-				id = (int)cyklusId;
+				id = cyklusId;
 				bWasIn = true;
 				str.Append("'").Append(id).Append("', ");
 			}
@@ -1137,7 +1137,7 @@ namespace cz.belletix.isor.BaseObjects {
 			string query = @"SELECT t.*, pr.code, pr.datatype
                         FROM Propertyvalue t 
                         JOIN Property pr ON (pr.idproperty = t.idproperty)
-                        WHERE SYSDATE BETWEEN t.VALIDFROM AND t.VALIDTO AND  t.ID0 IN (" + GetIdListStringOfInt64(IdObject) + ")";
+                        WHERE SYSDATE BETWEEN t.VALIDFROM AND t.VALIDTO AND  t.ID0 IN (" + (IdObject.Length == 0 ? "NULL" : GetIdListStringOfInt64(IdObject)) + ")";
 
 			DataTable dt = db.GetDataTable(query, null);
 
@@ -1276,7 +1276,7 @@ namespace cz.belletix.isor.BaseObjects {
                 {
                     try
                     {
-                        DB.RollbackTransaction();
+                        if (activeTransaction) DB.RollbackTransaction();
                     }
                     catch
                     { }

@@ -123,11 +123,11 @@ namespace cz.belletix.isor.BaseObjects
             }
             catch (Exception e)
             {
-                // Rollback runs whether or not this call opened the transaction. Any error from
+                // Rollback runs only when this call opened the transaction. Any error from
                 // the rollback itself is swallowed so the original exception is kept.
                 try
                 {
-                    DB.RollbackTransaction();
+                    if (flg) DB.RollbackTransaction();
                 }
                 catch { }
 

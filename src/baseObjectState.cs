@@ -129,7 +129,7 @@ namespace cz.belletix.isor.BaseObjects
                 try
                 {
                     // Rollback errors are ignored so that mLastError holds the original exception.
-                    DB.RollbackTransaction();
+                    if (flg) DB.RollbackTransaction();
                 }
                 catch { }
 

@@ -246,7 +246,7 @@ namespace cz.belletix.isor.BaseObjects
             {
                 try
                 {
-                    DB.RollbackTransaction();
+                    if (flg) DB.RollbackTransaction();
                 }
                 catch { }
 

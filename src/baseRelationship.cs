@@ -239,7 +239,7 @@ namespace cz.belletix.isor.BaseObjects
                 try
                 {
                     // Rollback failures are swallowed so the original exception is kept.
-                    DB.RollbackTransaction();
+                    if (flg) DB.RollbackTransaction();
                 }
                 catch { }
 

@@ -120,7 +120,7 @@ namespace cz.belletix.isor.BaseObjects
             {
                 try
                 {
-                    DB.RollbackTransaction();
+                    if (flg) DB.RollbackTransaction();
                 }
                 catch { }
 
@@ -183,10 +183,11 @@ namespace cz.belletix.isor.BaseObjects
             if (!ignoreExistRelation)
             {
                 // Kontrola krátká, pokud struktura záznamu je stejná
-                string sSqlCheck = @"SELECT * FROM ID_RELATIONSHIPROLE WHERE  IDROLETYPE = (SELECT IDROLETYPE FROM ID_ROLETYPE WHERE CODE = @ROLETYPECODE) AND ID0 = @ID0 AND ID1 = @ID1";
+                string sSqlCheck = @"SELECT * FROM ID_RELATIONSHIPROLE WHERE  IDROLETYPE = (SELECT IDROLETYPE FROM ID_ROLETYPE WHERE CODE = @ROLETYPECODE AND IDROLETYPEGROUP = @IDROLETYPEGROUP) AND ID0 = @ID0 AND ID1 = @ID1";
 
                 ParameterCollection pcCheck = new ParameterCollection(DB);
                 pcCheck.AddString("ROLETYPECODE", codeRoleType);
+                pcCheck.AddLong("IDROLETYPEGROUP", idRoleTypeGroup);
                 pcCheck.AddLong("ID0", id0);
                 pcCheck.AddLong("ID1", id1);
 
@@ -201,9 +202,8 @@ namespace cz.belletix.isor.BaseObjects
                 brsh.Id0 = id0;
                 brsh.Id1 = id1;
 
-                // The result is -1 if the code is not found in the given group. That value is
-                // assigned as it is.
-                brsh.IdRoleType = GetIdRoleTypeByCodeAndGroup(DB, codeRoleType, idRoleTypeGroup);
+                // The result is -1 if the code is not found in the given group; MinusCheck then throws.
+                brsh.IdRoleType = brsh.MinusCheck(GetIdRoleTypeByCodeAndGroup(DB, codeRoleType, idRoleTypeGroup));
                 brsh.ValidFrom = DateTime.Now;
                 // 2999-01-01 is used as an open-ended validity end.
                 brsh.ValidTo = new DateTime(2999, 1, 1);

@@ -35,6 +35,18 @@ namespace BaseObjects.Tests
 		}
 
 		[Fact]
+		public void FailedSaveLeavesTheCallersTransactionOpen()
+		{
+			Assert.True(DB.BeginTransaction());
+			baseProperty kept = Property(NewCode("P"), "S");
+			baseLanguage noCode = new baseLanguage(DB, "CZ");
+			noCode.Name = "Bez kódu";
+			Assert.Equal(-1001, noCode.Save());
+			DB.CommitTransaction();
+			Assert.Equal(kept.ID, baseProperty.GetIdPropertyByCode(DB, kept.Code));
+		}
+
+		[Fact]
 		public void EndedLanguageIsOnlyAmongAllLanguages()
 		{
 			baseLanguage language = Language(NewCode("X"), "Končící", false);

@@ -52,6 +52,10 @@ namespace BaseObjects.Tests
 			Assert.False(item.ExistValue(code));
 			Assert.Null(item.GetValue(code));
 			Assert.Equal(1, Count("SELECT COUNT(*) FROM PROPERTYVALUE WHERE ID0 = " + item.ID));
+
+			baseList unloaded = List(item.IdListGroup, NewCode("O"), 0);
+			Assert.True(unloaded.SetValue(code, "nová", 0) > 0);
+			Assert.Equal("nová", unloaded.GetValue(code).StringValue);
 		}
 
 		[Fact]
@@ -93,6 +97,16 @@ namespace BaseObjects.Tests
 			DataTable dt = baseObject.GetObjectsPropertyValues(DB, new[] { first.ID, second.ID });
 			Assert.Equal(new[] { "a", "b" }, dt.Rows.Cast<DataRow>().Select(r => r["STRINGVALUE"].ToString()).OrderBy(v => v));
 			Assert.Equal(code, dt.Rows[0]["CODE"]);
+			Assert.Empty(baseObject.GetObjectsPropertyValues(DB, new long[0]).Rows);
+
+			basePropertyValue far = new basePropertyValue(DB, "CZ");
+			far.SetIdProperty(code);
+			far.Id0 = 5000000000L + first.ID;
+			far.StringValue = "d";
+			far.ValidFrom = DateTime.Now;
+			far.ValidTo = Forever;
+			Assert.True(far.Save() > 0);
+			Assert.Equal("d", baseObject.GetObjectsPropertyValues(DB, new[] { far.Id0 }).Rows[0]["STRINGVALUE"]);
 		}
 
 		[Fact]

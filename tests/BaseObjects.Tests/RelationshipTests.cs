@@ -35,6 +35,7 @@ namespace BaseObjects.Tests
 			Assert.Equal(c.ID, c.GetRelationships(0, role, cGroup).Rows[0]["ID0"]);
 			Assert.Equal(idNew, b.EndRelationship(c.ID, b.ID, link.IdRoleType));
 			Assert.False(link.Load(c.ID, b.ID, link.IdRoleType, false));
+			Assert.Equal(0, b.EndRelationship(c.ID, b.ID, link.IdRoleType));
 
 			Assert.Throws<OverflowException>(() => a.GetRelationships(2, role, cGroup));
 			Assert.Throws<OverflowException>(() => a.NewIdToRelationship(2, b.ID, role, cGroup));
@@ -59,6 +60,13 @@ namespace BaseObjects.Tests
 			baseRelationship link = new baseRelationship(DB, "CZ", id);
 			Assert.Equal(12, link.Id1);
 			Assert.Equal(idRoleType, link.IdRoleType);
+
+			baseRoleType sameCode = new baseRoleType(DB, "CZ");
+			sameCode.Code = saved.Code;
+			sameCode.IdRoleTypeGroup = 2;
+			Assert.True(sameCode.Save() > 0);
+			Assert.Equal(id, baseRoleType.AddRelationShipRole(DB, 11, 12, saved.Code, 1, 0, false));
+			Assert.Throws<baseException>(() => baseRoleType.AddRelationShipRole(DB, 11, 12, "??", 1, 0, false));
 		}
 
 		internal static baseRoleType RoleType()
