@@ -449,7 +449,7 @@ namespace cz.belletix.isor.BaseObjects {
 				baseProperty prop = new baseProperty(DB, CodeLanguage);
 				if (!prop.Load(baseProperty.GetIdPropertyByCode(DB, propertyCode))) {
 					return -1;
-				};
+				}
 				// postav k vlastnosti hodnotu
 				SetValueObject(propVal, prop.DataType, value);
 				// uloz
@@ -488,7 +488,7 @@ namespace cz.belletix.isor.BaseObjects {
 				baseProperty prop = new baseProperty(DB, CodeLanguage);
 				if (!prop.Load(baseProperty.GetIdPropertyByCode(DB, propertyCode))) {
 					return -1;
-				};
+				}
 
 				// postav k vlastnosti hodnotu
 				SetValueObject(propVal, prop.DataType, value);
@@ -609,7 +609,7 @@ namespace cz.belletix.isor.BaseObjects {
 		}
 		#endregion
 
-		#region IDPLace
+		#region IdPlace
 
 		/// <summary>
 		/// ID místa
@@ -655,21 +655,21 @@ namespace cz.belletix.isor.BaseObjects {
 
 			bool isEmpty = string.IsNullOrEmpty(name);
 
-			long newObjName = 0;
+			long idNewName = 0;
 			if (!isEmpty) {
 				bName.Name = name;
 				bName.Shortname = name.Length > 30 ? name.Substring(0, 30) : name;
 				bName.IdPlace = idPlace;
 				baseException.MinusCheck(bName.Save(idUser), bName);
 
-				newObjName = bName.ID;
+				idNewName = bName.ID;
 			}
 
-			if (objName.ID > 0 || newObjName > 0) {
+			if (objName.ID > 0 || idNewName > 0) {
 				objName.SetIdLanguage(codeLanguage);
 				objName.Id0 = idObject;
-				if (newObjName > 0) {
-					objName.IdName = newObjName;
+				if (idNewName > 0) {
+					objName.IdName = idNewName;
 					objName.ValidTo = new DateTime(2999, 1, 1);
 				} else {
 					objName.ValidTo = DateTime.Now.AddSeconds(-1);
@@ -1114,9 +1114,7 @@ namespace cz.belletix.isor.BaseObjects {
 			StringBuilder str = new StringBuilder();
 
 			bool bWasIn = false;
-			long id;
-			foreach (long cyklusId in ids) {
-				id = cyklusId;
+			foreach (long id in ids) {
 				bWasIn = true;
 				str.Append("'").Append(id).Append("', ");
 			}
@@ -1160,22 +1158,22 @@ namespace cz.belletix.isor.BaseObjects {
 			ret.Columns.Add(new DataColumn("IdList", typeof(long)));
 
 			if (mValues != null) {
-				IDictionaryEnumerator ideic = mValues.GetEnumerator();
-				while (ideic.MoveNext()) {
+				IDictionaryEnumerator enumerator = mValues.GetEnumerator();
+				while (enumerator.MoveNext()) {
 					DataRow dr = ret.NewRow();
-					dr["Code"] = ideic.Key.ToString();
-					basePropertyValue pv = ideic.Value as basePropertyValue;
-					if (pv.NumberValue.HasValue && pv.NumberValue.HasValue)
+					dr["Code"] = enumerator.Key.ToString();
+					basePropertyValue pv = enumerator.Value as basePropertyValue;
+					if (pv.NumberValue.HasValue)
 						dr["NumberValue"] = pv.NumberValue.Value;
 					else
 						dr["NumberValue"] = System.DBNull.Value;
 
-					if (pv.DateValue.HasValue && pv.DateValue.HasValue)
+					if (pv.DateValue.HasValue)
 						dr["DateValue"] = pv.DateValue.Value;
 					else
 						dr["DateValue"] = System.DBNull.Value;
 
-                    if (pv.IdList.HasValue && pv.IdList.HasValue)
+                    if (pv.IdList.HasValue)
                     {
                         dr["IdList"] = pv.IdList.Value;
                     }
