@@ -199,8 +199,7 @@ namespace cz.belletix.isor.BaseObjects
 
                 // The call starts from long.MinValue rather than an existing IDLOG. The new key is
                 // the value InsertOrUpdateRecord returns.
-                long id = long.MinValue;
-                id = DB.InsertOrUpdateRecord("ID_LOG", "BASELOG", "IDLOG", id, pars);                    
+                long id = DB.InsertOrUpdateRecord("ID_LOG", "BASELOG", "IDLOG", long.MinValue, pars);
 
 				if (transactionStarted) {DB.CommitTransaction();}
 				return id;

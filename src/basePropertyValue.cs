@@ -209,8 +209,7 @@ namespace cz.belletix.isor.BaseObjects
         {
             // -1 when the code is unknown or matches several rows. That -1 is stored into
             // IdProperty as is.
-            long idProperty = baseProperty.GetIdPropertyByCode(DB, propertyCode);
-            IdProperty = idProperty;
+            IdProperty = baseProperty.GetIdPropertyByCode(DB, propertyCode);
             return IdProperty;
         }
 
@@ -229,7 +228,7 @@ namespace cz.belletix.isor.BaseObjects
             pc.AddLong("ID0", idObject);
             pc.AddString("CODE", propertyCode);
 
-            System.Data.DataTable dt = DB.GetDataTable(sql, pc);
+            DataTable dt = DB.GetDataTable(sql, pc);
 
             if (dt.Rows.Count == 0)
                 return false;

@@ -96,7 +96,7 @@ namespace cz.belletix.isor.BaseObjects
             return IdRoleType;
         }
 
-        #region Public methodss
+        #region Public methods
 
         protected override void setMyEntity()
         {

@@ -132,7 +132,7 @@ namespace cz.belletix.isor.BaseObjects
         }
         #endregion
 
-        #region Static methus
+        #region Static methods
 
         /// <summary>
         /// Metoda vrací ID záznamu roletype s daným kodem a group.
